@@ -1,0 +1,19 @@
+using System.Collections;
+using UnityEngine;
+
+public static class GameTimeExtensions
+{
+    /// <summary>
+    /// Yields one frame per count, so 3 waits three frames; zero or negative counts finish
+    /// immediately.
+    /// </summary>
+    public static IEnumerator WaitFor(this int counter)
+    {
+        int _counter = counter;
+        while (_counter > 0)
+        {
+            yield return null;
+            _counter--;
+        }
+    }
+}

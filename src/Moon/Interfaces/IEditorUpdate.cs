@@ -1,0 +1,10 @@
+namespace Moon.Interfaces
+{
+    public interface IEditorUpdate<T> : IEditorUpdate where T : IEditorUpdateGroup
+    {
+        /// <summary>
+        /// Called with a cycle count and the group type this updater is registered under.
+        /// </summary>
+        void EditorUpdate( int cycle, T group );
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Moon
+{
+    /// <summary>
+    /// Carries the terrain source, mesher settings and output vertex and index lists together.
+    /// </summary>
+    public struct TerrainMesherData
+    {
+        public TerrainMesherSettings Settings;
+        public Terrain Terrain;
+        public List<Vector3> Vertices;
+        public List<int> TriangleIndices;
+    }
+}

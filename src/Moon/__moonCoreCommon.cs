@@ -1,0 +1,359 @@
+using System.Collections.Generic;
+
+namespace Moon
+{
+	/// <summary>
+	/// Runs in edit mode as well as play mode, so follow logic can run without play mode;
+	/// EditorUpdate and RuntimeUpdate take deltaTime as a parameter.
+	/// </summary>
+	[UnityEngine.ExecuteInEditMode]
+	public class UberTransformFollow : UnityEngine.MonoBehaviour, IRefreshCache
+	{
+		// Fields
+		public static List<UberTransformFollow> All;
+		[TransformForBoneSelection(-18f)]
+		public UnityEngine.Transform LootAtTarget;
+		[UnityEngine.SerializeField]
+		public List<MoonReference<UnityEngine.Transform>> TargetsMoon;
+		public bool FollowX;
+		public bool FollowY;
+		public bool FollowZ;
+		public bool FollowRotation;
+		public RotationSpace RotationSpace;
+		/// <summary>
+		/// Center uses the midpoint of all targets on this axis, Min the lowest and Max the
+		/// highest, chosen per axis independently.
+		/// </summary>
+		public FollowPositionModifier FollowPositionModifierX;
+		public FollowPositionModifier FollowPositionModifierY;
+		public FollowPositionModifier FollowPositionModifierZ;
+		/// <summary>
+		/// Average blends the targets' rotations; LinearRegression derives a single 2D angle from
+		/// the spread of target positions.
+		/// </summary>
+		public FollowRotationModifier FollowRotationModifier;
+		/// <summary>
+		/// Exact snaps each update, Interpolated moves at PositionInterpolationSpeed, None leaves
+		/// position untouched.
+		/// </summary>
+		public FollowMode PositionFollowMode;
+		public FollowMode RotationFollowMode;
+		public float PositionInterpolationSpeed;
+		public float RotationInterpolationSpeed;
+		public OffsetSpace OffsetSpace;
+		public UnityEngine.Vector3 PositionOffset;
+		public UnityEngine.Vector3 RotationOffset;
+		private UnityEngine.Transform m_transform;
+		private UnityEngine.Vector3 m_desiredPosition;
+		private UnityEngine.Vector3 m_desiredRotation;
+		/// <summary>
+		/// Per-axis scale applied when locking axes; FollowX, FollowY and FollowZ decide which
+		/// components track the target.
+		/// </summary>
+		private UnityEngine.Vector3 m_lockVectorScale;
+		private bool bs;
+		private List<UnityEngine.Transform> m_targets;
+
+		// Properties
+		public bool IsPhysicsDriven { get { return false; } private set { } }
+		private int TargetCount { get { return 0; } }
+		private UnityEngine.Transform MyTransform { get { return null; } }
+
+		// Methods
+
+		private UnityEngine.Transform GetTarget(int idx) { return null; }
+
+		private void ClearNullTargetsRuntime() { }
+
+		protected void OnEnable() { }
+
+		protected void OnDisable() { }
+
+		public void RefreshCache() { }
+
+		private void Awake() { }
+
+		public void AddTarget(UnityEngine.Transform target) { }
+
+		public void ClearTargets() { }
+
+		public UnityEngine.Vector3 DoPosition(float deltaTime) { return default(UnityEngine.Vector3); }
+
+		public UnityEngine.Vector3 DoRotation(float deltaTime) { return default(UnityEngine.Vector3); }
+
+		public void EditorUpdate(float deltaTime) { }
+
+		public void RuntimeUpdate(float deltaTime) { }
+
+		private UnityEngine.Vector3 ProcessPosition(float deltaTime, UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+
+		/// <summary>
+		/// Combines target and current position so that unfollowed axes keep their current value.
+		/// </summary>
+		private UnityEngine.Vector3 ProcessLocks(UnityEngine.Vector3 targetPosition, UnityEngine.Vector3 currentPosition) { return default(UnityEngine.Vector3); }
+
+		private UnityEngine.Vector3 ProcessFollowModifierX(UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+
+		private UnityEngine.Vector3 ProcessFollowModifierY(UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+
+		private UnityEngine.Vector3 ProcessFollowModifierZ(UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+
+		private UnityEngine.Vector3 MidPoint() { return default(UnityEngine.Vector3); }
+
+		private float HighestX() { return 0f; }
+
+		private float LowestX() { return 0f; }
+
+		private float HighestY() { return 0f; }
+
+		private float LowestY() { return 0f; }
+
+		private float HighestZ() { return 0f; }
+
+		private float LowestZ() { return 0f; }
+
+		private UnityEngine.Vector3 ProcessRotation(float deltaTime, UnityEngine.Vector3 targetRotationEuler) { return default(UnityEngine.Vector3); }
+
+		private float ComputeAvgRotation2D() { return 0f; }
+
+		private UnityEngine.Vector3 ComputeAvgRotation3D() { return default(UnityEngine.Vector3); }
+
+		/// <summary>
+		/// Returns a single angle, suited to a 2D look rotation from one point toward another.
+		/// </summary>
+		public float ComputeLookRotation2D(UnityEngine.Vector3 from, UnityEngine.Vector3 to) { return 0f; }
+
+		public UnityEngine.Vector3 ComputeLookRotation3D(UnityEngine.Vector3 from, UnityEngine.Vector3 to) { return default(UnityEngine.Vector3); }
+
+		public float LinearRegressionBasedRotation2D() { return 0f; }
+	}
+
+	public static class MoonDebugUtils
+	{
+		// Methods
+
+		public static void LogException(string message, System.Exception ex, UnityEngine.Object context) { }
+	}
+
+	public static class ShaderTimeUtils
+	{
+		// Fields
+		public static readonly int _WindTime;
+		/// <summary>
+		/// Shader property ids for the current and previous wind time, so shaders can blend between
+		/// the two values.
+		/// </summary>
+		public static readonly int _LastWindTime;
+		private static float s_windTime;
+		/// <summary>
+		/// Frame counter kept alongside the accumulated wind time.
+		/// </summary>
+		private static int s_frameCnt;
+
+		// Methods
+
+		public static void SetWindTime(float time) { }
+
+		public static void AdvanceWind(float time) { }
+	}
+}
+
+public enum ApplicationState
+{
+	/// <summary>
+	/// Values are explicit integers; reordering or renumbering changes any stored or serialized
+	/// value.
+	/// </summary>
+	NotRunning = 0,
+	Starting = 1,
+	Playing = 2,
+	Quiting = 3
+}
+
+/// <summary>
+/// Comparison applied between two values; EqualTo is the zero default.
+/// </summary>
+public enum CompareMethod
+{
+	EqualTo = 0,
+	GreaterThan = 1,
+	LessThan = 2,
+	GreaterOrEqualTo = 3,
+	LessOrEqualTo = 4
+}
+
+public interface IAlphaBlendModeController
+{
+	// Properties
+	UnityEngine.GameObject OpaqueObject { get; }
+	UnityEngine.GameObject AlphaBlendObject { get; }
+}
+
+public interface ICondition
+{
+	// Methods
+	bool Validate(ContextNode context);
+}
+
+public interface ICustomConditionDefinition
+{
+	// Methods
+	string[] GetAllConditionNames();
+	int[] GetAllConditionGuids();
+	string GetConditionNameFromGuid(int guid);
+	bool IsConditionGuidValid(int guid);
+	bool Validate(int conditionGuid);
+}
+
+public interface IDynamicGraphicHierarchyMultipleTargets
+{
+	// Methods
+	UnityEngine.GameObject[] GetDynamicGraphicTargets();
+}
+
+public interface IDynamicGraphicHierarchyTarget
+{
+	// Methods
+	UnityEngine.GameObject GetDynamicGraphicTarget();
+}
+
+public interface IGizmoResolver
+{
+	// Methods
+	void Render<T>(T subject, UnityEngine.GameObject context = null);
+}
+
+public interface IMaterialPropertyBlockProvider
+{
+	// Methods
+	UnityEngine.MaterialPropertyBlock GetMaterialPropertyBlock(int materialIndex);
+}
+
+public interface IRecordable
+{
+	// Properties
+	RecordableParsingGroup ParsingGroup { get; }
+}
+
+public interface IRecordableResource
+{
+	// Properties
+	bool ValidForRecording { get; }
+}
+
+public interface IRecordableTransform : IRecordable
+{
+	// Properties
+	bool TrackTranformChangesForRecording { get; }
+	TrackingExclusions TrackingExclusions { get; }
+}
+
+/// <summary>
+/// Adds a long identifier on top of the transform-recording contract, for objects matched to an
+/// outside source.
+/// </summary>
+public interface IRecordableTransformWithExternalID : IRecordableTransform, IRecordable
+{
+	// Properties
+	long ExternalID { get; }
+}
+
+public interface ISceneWarningSource
+{
+	// Methods
+	void DrawSceneWarning();
+}
+
+public interface ISwitch
+{
+	// Properties
+	bool IsOn { get; }
+}
+
+public class ImportedCustomAttributes : UnityEngine.MonoBehaviour
+{
+	// Fields
+	public ImportedCustomAttributeDataCollection Data;
+}
+
+public enum OperationMethod
+{
+	Set = 0,
+	Add = 1,
+	Subtract = 2,
+	Multiply = 3,
+	Divide = 4
+}
+
+public enum RecordableParsingGroup
+{
+	Default = 0,
+	Enemies = 1,
+	Projectiles = 2,
+	PlayerAbilities = 3
+}
+
+/// <summary>
+/// Each flag removes one kind of change from transform recording; all false records everything.
+/// </summary>
+[System.Serializable]
+public struct TrackingExclusions
+{
+	// Fields
+	public bool ExcludePosition;
+	public bool ExcludeRotation;
+	public bool ExcludeScale;
+	public bool ExcludeActivation;
+}
+
+/// <summary>
+/// Supplies trail points over Duration; GetPoint takes the world-to-local matrix by ref so callers
+/// can fetch it once with GetWorldToLocal and reuse it.
+/// </summary>
+public interface TrailPathProvider
+{
+	// Properties
+	float Duration { get; }
+
+	// Methods
+	UnityEngine.Vector3 GetPoint(ref UnityEngine.Matrix4x4 worldToLocal, float time);
+	UnityEngine.Matrix4x4 GetWorldToLocal();
+}
+
+namespace Moon
+{
+	public class BitMaskAttribute : UnityEngine.PropertyAttribute
+	{
+		// Fields
+		public System.Type propType;
+	}
+
+	/// <summary>
+	/// Shared by position and rotation following, each with its own mode field.
+	/// </summary>
+	public enum FollowMode
+	{
+		Exact = 0,
+		Interpolated = 1,
+		None = 2
+	}
+
+	public enum FollowPositionModifier
+	{
+		Center = 0,
+		Min = 1,
+		Max = 2
+	}
+
+	public enum FollowRotationModifier
+	{
+		Average = 0,
+		LinearRegression = 1
+	}
+
+	public interface IRefreshCache
+	{
+		// Methods
+		void RefreshCache();
+	}
+}
