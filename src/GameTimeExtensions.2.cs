@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public static class GameTimeExtensions
+public static partial class GameTimeExtensions
 {
     /// <summary>
     /// Yields one frame per count, so 3 waits three frames; zero or negative counts finish

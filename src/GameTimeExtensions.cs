@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// This class provides extensions method around the Unity's native time handling.
 /// </summary>
-public static class GameTimeExtensions
+public static partial class GameTimeExtensions
 {
     /// <summary>
     /// The coroutine runs on behaviour, so disabling or destroying that behaviour stops the pending

@@ -549,6 +549,11 @@ namespace Moon
             public float TempLenghtFromStart;
 
             /// <summary>
+            /// The struct's size in bytes, the stride of the compute buffers that hold particles.
+            /// </summary>
+            public static readonly int Size = System.Runtime.InteropServices.Marshal.SizeOf<SelvoRaParticle>();
+
+            /// <summary>
             /// A particle counts as alive only while its remaining lifetime is strictly above zero.
             /// </summary>
             public bool IsAlive => Lifetime > 0.0f;

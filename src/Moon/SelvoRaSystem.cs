@@ -176,7 +176,7 @@ public class SelvoRaSystem : MonoBehaviour
         {
             computeBuffers[i] = new()
             {
-                ComputeBuffer = new(SelvoRa.maxParticleCount, SelvoRaParticle.Size),
+                ComputeBuffer = new(SelvoRa.MaxParticleCount, SelvoRa.SelvoRaParticle.Size),
                 LastUsedFrameIndex = 0
             };
         }
@@ -221,11 +221,13 @@ public struct SelvoRaUpdateContext
     public Vector3 MainTargetToSecondaryTargetDirection;
     public Vector3 TargetNormal;
     public Vector3? CameraPosition;
+    public Camera MainCamera;
     public Matrix4x4 WorldToLocal;
     public TrailPathProvider? FirstTargetPathProvider;
     public TrailPathProvider? SecondTargetPathProvider;
     public Matrix4x4 FirstTargetPathProviderWorldToLocal;
     public Matrix4x4 SecondTargetPathProviderWorldToLocal;
+    public Vector3 LocalTransformDelta;
     public SelvoRaUpdateFlags Flags;
 
     public bool HasFlag(SelvoRaUpdateFlags flag)

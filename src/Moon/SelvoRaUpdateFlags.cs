@@ -11,6 +11,7 @@ namespace Moon
         Enabled = 1,
         Simulate = 2,
         UpdateMesh = 4,
-        AllowParallelSimulation = 8
+        AllowParallelSimulation = 8,
+        UseSecondaryTarget = 16
     }
 }

@@ -33,14 +33,14 @@ public static class TerrainMesher
         }
     }
 
-    public static void ProcessTerrain(TerrainMesherData data)
+    public static void ProcessTerrain(ref TerrainMesherData data)
     {
         const float bias = 0.001f;
         // Only the corner samples at 0 and resolution - 1 use this value.
         const int resolution = 32;
         const int subdivisionCount = 10;
 
-        var terrainData = data.TerrainData;
+        var terrainData = data.Terrain.terrainData;
         var settings = data.Settings;
         var random = data.Rng;
         var vertices = data.Vertices;
@@ -58,7 +58,7 @@ public static class TerrainMesher
         stack.Push(p1);
         stack.Push(p0);
 
-        SubDivide(vertices, terrainProxy, data.Settings, subdivisionCount, data.Rng);
+        SubDivide(stack, terrainProxy, data.Settings, subdivisionCount, data.Rng);
 
         do
         {
@@ -70,7 +70,10 @@ public static class TerrainMesher
             var a = stack.Pop();
             var c = stack.Pop();
 
-            SubDivide(vertices, terrainProxy, settings, Mathf.Max(subdivisionCount, 0), random);
+            data.TriangleIndices.AddRange([vertices.Count, vertices.Count + 1, vertices.Count + 2]);
+            vertices.AddRange([b, a, c]);
+            normals.AddRange([b, a, c]);
+            SubDivide(stack, terrainProxy, settings, Mathf.Max(subdivisionCount, 0), random);
         } while (stack.Count > 0);
 
         stack.Push(p1);
@@ -85,7 +88,10 @@ public static class TerrainMesher
             var a = stack.Pop();
             var c = stack.Pop();
 
-            SubDivide(vertices, terrainProxy, settings, Mathf.Max(subdivisionCount, 0), random);
+            data.TriangleIndices.AddRange([vertices.Count, vertices.Count + 1, vertices.Count + 2]);
+            vertices.AddRange([b, a, c]);
+            normals.AddRange([b, a, c]);
+            SubDivide(stack, terrainProxy, settings, Mathf.Max(subdivisionCount, 0), random);
         } while (stack.Count > 0);
 
         // Assumes normals holds the triangle's positions in groups of three and overwrites them in
@@ -123,7 +129,7 @@ public static class TerrainMesher
     {
         for (var i = 0; i < subdivisionCount; ++i)
         {
-            if (vertices.Count >= 65530) return;
+            if (vertices.Count >= 65530 || vertices.Count < 3) return;
 
             var b = vertices.Pop();
             var a = vertices.Pop();

@@ -12,5 +12,10 @@ namespace Moon
         public Terrain Terrain;
         public List<Vector3> Vertices;
         public List<int> TriangleIndices;
+        public List<Vector3> Normals;
+        public IRng Rng;
+        public bool VerticesReady;
+        public bool UVsReady;
+        public bool NormalsReady;
     }
 }

@@ -16,5 +16,9 @@ namespace Moon
         public float AdaptiveSubdivisionThreshold;
 
         public float AdaptiveSubidivisionMinEdgeSize;
+
+        public float MaxRotateAngle;
+
+        public float MaxPerpendicularAngle;
     }
 }

@@ -8,5 +8,10 @@ namespace Moon
     public class TransformForBoneSelection : PropertyAttribute
     {
         public float HeightOffset = 0.5f;
+
+        public TransformForBoneSelection(float heightOffset)
+        {
+            HeightOffset = heightOffset;
+        }
     }
 }

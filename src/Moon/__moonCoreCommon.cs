@@ -189,6 +189,10 @@ public interface IAlphaBlendModeController
 	UnityEngine.GameObject AlphaBlendObject { get; }
 }
 
+public class ContextNode
+{
+}
+
 public interface ICondition
 {
 	// Methods
@@ -268,6 +272,11 @@ public interface ISwitch
 {
 	// Properties
 	bool IsOn { get; }
+}
+
+[System.Serializable]
+public class ImportedCustomAttributeDataCollection
+{
 }
 
 public class ImportedCustomAttributes : UnityEngine.MonoBehaviour

@@ -1,5 +1,13 @@
 namespace Moon.Interfaces
 {
+    public interface IEditorUpdate
+    {
+    }
+
+    public interface IEditorUpdateGroup
+    {
+    }
+
     public interface IEditorUpdate<T> : IEditorUpdate where T : IEditorUpdateGroup
     {
         /// <summary>
