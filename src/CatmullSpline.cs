@@ -16,7 +16,7 @@ public class CatmullSpline
 
     /* ------- Private Variables ------- */
 
-    private List<Vector3> m_catmullPoints;
+    private List<Vector3> m_catmullPoints = new List<Vector3>();
 
     /* ------- Algorithms ------- */
 
@@ -40,10 +40,20 @@ public class CatmullSpline
     /// </summary>
     public List<Vector3> GetCatmullRomSplinePoints(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, int subdivisions)
     {
-        return null;
+        m_catmullPoints.Clear();
+        for (int i = 0; i <= subdivisions; i++)
+        {
+            m_catmullPoints.Add(GetCatmullRomPosition(i / (float)subdivisions, p0, p1, p2, p3));
+        }
+        return m_catmullPoints;
     }
     private Vector3 GetCatmullRomPosition(float t, Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3)
     {
-        return new Vector3();
+        // The segment runs from p1 at t = 0 to p2 at t = 1; p0 and p3 set the tangents at its ends.
+        Vector3 a = 2f * p1;
+        Vector3 b = p2 - p0;
+        Vector3 c = 2f * p0 - 5f * p1 + 4f * p2 - p3;
+        Vector3 d = -p0 + 3f * p1 - 3f * p2 + p3;
+        return 0.5f * (a + b * t + c * (t * t) + d * (t * t * t));
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 public static class CompareUtils
@@ -7,16 +8,41 @@ public static class CompareUtils
     /// </summary>
     public static bool Compare(float a, float b, CompareMethod cm, float floatingPoint)
     {
-        return default(bool);
+        bool equal = Mathf.Abs(a - b) <= floatingPoint;
+        switch (cm)
+        {
+            case CompareMethod.EqualTo: return equal;
+            case CompareMethod.GreaterThan: return a > b;
+            case CompareMethod.LessThan: return a < b;
+            case CompareMethod.GreaterOrEqualTo: return a > b || equal;
+            case CompareMethod.LessOrEqualTo: return a < b || equal;
+            default: throw new ArgumentOutOfRangeException(nameof(cm));
+        }
     }
 
     public static bool Compare(int a, int b, CompareMethod cm)
     {
-        return default(bool);
+        switch (cm)
+        {
+            case CompareMethod.EqualTo: return a == b;
+            case CompareMethod.GreaterThan: return a > b;
+            case CompareMethod.LessThan: return a < b;
+            case CompareMethod.GreaterOrEqualTo: return a >= b;
+            case CompareMethod.LessOrEqualTo: return a <= b;
+            default: throw new ArgumentOutOfRangeException(nameof(cm));
+        }
     }
 
     public static string GetCompareString(CompareMethod cm)
     {
-        return null;
+        switch (cm)
+        {
+            case CompareMethod.EqualTo: return "==";
+            case CompareMethod.GreaterThan: return ">";
+            case CompareMethod.LessThan: return "<";
+            case CompareMethod.GreaterOrEqualTo: return ">=";
+            case CompareMethod.LessOrEqualTo: return "<=";
+            default: throw new ArgumentOutOfRangeException(nameof(cm));
+        }
     }
 }

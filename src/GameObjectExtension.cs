@@ -13,5 +13,6 @@ public static class GameObjectExtension
     /// <param name="newLayer">The new int layer index.</param>
     public static void SetLayer(this GameObject go, int newLayer)
     {
+        go.layer = newLayer;
     }
 }

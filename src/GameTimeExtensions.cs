@@ -15,10 +15,12 @@ public static partial class GameTimeExtensions
     /// </summary>
     public static void ExecuteAfter(this MonoBehaviour behaviour, float time, Action action)
     {
+        behaviour.StartCoroutine(ExecuteAfterAsync(time, action));
     }
 
     static IEnumerator ExecuteAfterAsync(float time, Action action)
     {
-        return null;
+        yield return new WaitForSeconds(time);
+        action();
     }
 }

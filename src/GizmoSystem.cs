@@ -26,5 +26,6 @@ public static class GizmoSystem
     /// </param>
     public static void Render<T>(T subject, [Optional] GameObject context)
     {
+        Resolver.Render(subject, context);
     }
 }

@@ -12,7 +12,7 @@ public static class IRecordableExtensions
   public static Component AsComponent(this IRecordable recordable)
   {
     // Extension methods let any IRecordable call these as if they were members of the object.
-    return null;
+    return recordable as Component;
   }
 
   /// <summary>
@@ -20,7 +20,7 @@ public static class IRecordableExtensions
   /// </summary>
   public static int GetInstanceID(this IRecordable recordable)
   {
-    return 0;
+    return recordable.AsComponent().GetInstanceID();
   }
 
   /// <summary>
@@ -28,6 +28,6 @@ public static class IRecordableExtensions
   /// </summary>
   public static GameObject GetGameObject(this IRecordable recordable)
   {
-    return null;
+    return recordable.AsComponent().gameObject;
   }
 }

@@ -5,6 +5,8 @@ public static class NET4Fix
     /// </summary>
     public static string GetDirectoryName(string s)
     {
-        return null;
+        // Either separator ends the directory part; a bare file name has none.
+        int index = s.LastIndexOfAny(new[] { '/', '\\' });
+        return index < 0 ? string.Empty : s.Substring(0, index);
     }
 }

@@ -19,6 +19,6 @@ public class TransformProvider : MonoBehaviour
     /// </summary>
     public Transform GetTransform()
     {
-        return null;
+        return Transform.transform;
     }
 }

@@ -15,7 +15,7 @@ public static class UnityEngineApi
         public static GameObject New(
             [Optional] string name)
         {
-            return null;
+            return new GameObject(name);
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ public static class UnityEngineApi
             string name,
             params Type[] components)
         {
-            return null;
+            return new GameObject(name, components);
         }
 
         /// <summary>
@@ -36,7 +36,9 @@ public static class UnityEngineApi
             TObject prototype)
             where TObject : UnityEngine.Object
         {
-            return null;
+            TObject instance = UnityEngine.Object.Instantiate(prototype);
+            FixScene(instance);
+            return instance;
         }
 
         /// <summary>
@@ -50,7 +52,9 @@ public static class UnityEngineApi
             [Optional] Transform parent)
             where TObject : UnityEngine.Object
         {
-            return null;
+            TObject instance = UnityEngine.Object.Instantiate(original, position, rotation, parent);
+            FixScene(instance);
+            return instance;
         }
 
         /// <summary>
@@ -62,7 +66,9 @@ public static class UnityEngineApi
             Transform parent)
             where TObject : UnityEngine.Object
         {
-            return null;
+            TObject instance = UnityEngine.Object.Instantiate(original, parent);
+            FixScene(instance);
+            return instance;
         }
 
         /// <summary>

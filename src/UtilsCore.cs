@@ -18,17 +18,20 @@ public static class UtilsCore
 
     public static void SetKinematic(Rigidbody rb, bool kinematic)
     {
+        rb.isKinematic = kinematic;
     }
 
     public static void SetKinematic2D(Rigidbody2D rb, bool kinematic)
     {
+        rb.isKinematic = kinematic;
     }
 
     public static float TimeScale
     {
-        get => default;
+        get => Time.timeScale;
         set
         {
+            Time.timeScale = value;
         }
     }
     /// <summary>
@@ -36,7 +39,7 @@ public static class UtilsCore
     /// </summary>
     public static string FormatBytes(long _size)
     {
-        return default;
+        return FormatBytes(_size, byteSizes);
     }
 
     /// <summary>
@@ -44,32 +47,52 @@ public static class UtilsCore
     /// </summary>
     private static string FormatBytes(long _size, string[] _orderLabels)
     {
-        return default;
+        double size = _size;
+        int order = 0;
+        while (size >= 1024 && order < _orderLabels.Length - 1)
+        {
+            order++;
+            size /= 1024;
+        }
+        return string.Format("{0:0.##} {1}", size, _orderLabels[order]);
     }
     /// <summary>
     /// Formats an arbitrary large integer of pixels in a human readable form.
     /// </summary>
     public static string FormatPixels(long _pixelCount)
     {
-        return default;
+        return FormatBytes(_pixelCount, pixelSizes);
     }
 
     public static T FindFirstChildOfNameRecursively<T>(Component rootComponent, string searchedObjectName)
         where T : Component
     {
-        return default;
+        return FindFirstChildOfNameRecursively<T>(rootComponent.transform, searchedObjectName);
     }
 
     /// <summary>
     /// Overload for a GameObject root, alongside the Component and Transform forms below.
     /// </summary>
     public static T FindFirstChildOfNameRecursively<T>(GameObject rootGameObject, string searchedObjectName)
-        where T : Component { return default; }
+        where T : Component { return FindFirstChildOfNameRecursively<T>(rootGameObject.transform, searchedObjectName); }
 
     public static T FindFirstChildOfNameRecursively<T>(Transform root, string searchedObjectName)
         where T : Component
     {
-        return default;
+        // Depth first: a child's own descendants are searched before its next sibling.
+        foreach (Transform child in root)
+        {
+            if (child.name == searchedObjectName)
+            {
+                return child.GetComponent<T>();
+            }
+            T found = FindFirstChildOfNameRecursively<T>(child, searchedObjectName);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     /// <summary>
@@ -79,22 +102,36 @@ public static class UtilsCore
     public static T GetComponentInParent<T>(this Transform @this, bool includeSelf = true, bool includeInactive = false)
         where T : Component
     {
-        return default;
+        for (Transform current = includeSelf ? @this : @this.parent; current != null; current = current.parent)
+        {
+            if (!includeInactive && !current.gameObject.activeSelf)
+            {
+                continue;
+            }
+            T component = current.GetComponent<T>();
+            if (component != null)
+            {
+                return component;
+            }
+        }
+        return null;
     }
 
     public static T GetComponentInParent<T>(this GameObject @this, bool includeSelf = true, bool includeInactive = false)
         where T : Component
     {
-        return default;
+        return @this.transform.GetComponentInParent<T>(includeSelf, includeInactive);
     }
 
     public static T GetComponentInParent<T>(this MonoBehaviour @this, bool includeSelf = true, bool includeInactive = false)
         where T : Component
     {
-        return default;
+        return @this.transform.GetComponentInParent<T>(includeSelf, includeInactive);
     }
 
     static UtilsCore()
     {
+        byteSizes = new[] { "B", "KB", "MB", "GB", "TB" };
+        pixelSizes = new[] { "px", "Kpx", "Mpx", "Gpx", "Tpx" };
     }
 }

@@ -36,6 +36,11 @@ namespace Moon {
         private IRng m_rng;
         private uint[] m_history;
 
+        public FilteredRandomRange(IRng rng) {
+            m_rng = rng;
+            m_history = new uint[m_repeatingRunLength + 1];
+        }
+
         public void SetMin(uint min) {
             m_min = min;
         }
@@ -45,9 +50,13 @@ namespace Moon {
         }
         public void SetRepeatingRunLength(uint value) {
             m_repeatingRunLength = value;
+            System.Array.Resize(ref m_history, (int)value + 1);
         }
 
         public uint GetNext(bool shiftHistory = true) {
+            if (shiftHistory) {
+                ShiftHistory();
+            }
             uint num = m_rng.GetInRange(m_min, m_max);
             bool flag = true;
             // Loops forever if every value in range sits in history slots 1 to
@@ -62,15 +71,12 @@ namespace Moon {
                     }
                 }
             }
-            if (shiftHistory) {
-                ShiftHistory();
-            }
             m_history[0] = num;
             return num;
         }
 
         private void ShiftHistory() {
-            for (int i = (int)(m_repeatingRunLength - 1U); i > 0; i--) {
+            for (int i = (int)m_repeatingRunLength; i > 0; i--) {
                 m_history[i] = m_history[i - 1];
             }
             m_history[0] = GetCurrent();

@@ -5,6 +5,10 @@ namespace Moon {
         private T m_value;
         private readonly Func<T> m_initializer;
 
+        public LazyInitialization(Func<T> initializer) {
+            m_initializer = initializer;
+        }
+
         /// <summary>
         /// A null result is not cached, so the initializer runs again on the next read.
         /// </summary>

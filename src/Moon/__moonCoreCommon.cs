@@ -132,29 +132,42 @@ namespace Moon
 	{
 		// Methods
 
-		public static void LogException(string message, System.Exception ex, UnityEngine.Object context) { }
+		public static void LogException(string message, System.Exception ex, UnityEngine.Object context) {
+			UnityEngine.Debug.LogError(message, context);
+			UnityEngine.Debug.LogException(ex, context);
+		}
 	}
 
 	public static class ShaderTimeUtils
 	{
 		// Fields
-		public static readonly int _WindTime;
+		public static readonly int _WindTime = UnityEngine.Shader.PropertyToID("_WindTime");
 		/// <summary>
 		/// Shader property ids for the current and previous wind time, so shaders can blend between
 		/// the two values.
 		/// </summary>
-		public static readonly int _LastWindTime;
+		public static readonly int _LastWindTime = UnityEngine.Shader.PropertyToID("_LastWindTime");
 		private static float s_windTime;
 		/// <summary>
 		/// Frame counter kept alongside the accumulated wind time.
 		/// </summary>
-		private static int s_frameCnt;
+		private static int s_frameCnt = -1;
 
 		// Methods
 
-		public static void SetWindTime(float time) { }
+		public static void SetWindTime(float time) {
+			UnityEngine.Shader.SetGlobalFloat(_LastWindTime, s_windTime);
+			s_windTime = time;
+			UnityEngine.Shader.SetGlobalFloat(_WindTime, time);
+		}
 
-		public static void AdvanceWind(float time) { }
+		public static void AdvanceWind(float time) {
+			if (s_frameCnt == UnityEngine.Time.frameCount) {
+				return;
+			}
+			s_frameCnt = UnityEngine.Time.frameCount;
+			SetWindTime(s_windTime + time);
+		}
 	}
 }
 
