@@ -14,21 +14,37 @@ public class SceneWarningManager
     /// </summary>
     public static void ResetStatics()
     {
+        s_allWarningSources.Clear();
     }
 
     public static void Register(ISceneWarningSource source)
     {
+        s_allWarningSources.Add(source);
     }
 
     public static void Unregister(ISceneWarningSource source)
     {
+        s_allWarningSources.Remove(source);
     }
 
     private static void RemoveNulls()
     {
+        // A destroyed component is not null as a reference, only through UnityEngine.Object's ==.
+        s_allWarningSources.RemoveAll(source => source == null || (source is UnityEngine.Object o && o == null));
     }
 
     static SceneWarningManager()
     {
+        s_allWarningSources = new List<ISceneWarningSource>();
+        UnityEditor.SceneView.duringSceneGui += OnSceneGUI;
+    }
+
+    private static void OnSceneGUI(UnityEditor.SceneView sceneView)
+    {
+        RemoveNulls();
+        foreach (ISceneWarningSource source in s_allWarningSources)
+        {
+            source.DrawSceneWarning();
+        }
     }
 }

@@ -10,17 +10,25 @@ public class SelectionUtility
 
     static SelectionUtility()
     {
+        SelectionChangeClients = new List<Action>();
+        UnityEditor.Selection.selectionChanged += selectionChanged;
     }
 
     public static void Register(Action action)
     {
+        SelectionChangeClients.Add(action);
     }
 
     public static void Unregister(Action action)
     {
+        SelectionChangeClients.Remove(action);
     }
 
     private static void selectionChanged()
     {
+        foreach (Action client in SelectionChangeClients)
+        {
+            client();
+        }
     }
 }

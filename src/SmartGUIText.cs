@@ -35,10 +35,18 @@ public class SmartGUIText
 
     private static void Initialize()
     {
+        m_cache = new Dictionary<int, string>();
+        m_tempStyle = new GUIStyle(GUI.skin.label);
+        m_tempContent = new GUIContent();
+        m_initialized = true;
     }
 
     private static void AssertInitialized()
     {
+        if (!m_initialized)
+        {
+            Initialize();
+        }
     }
 
     /// <summary>
@@ -46,6 +54,10 @@ public class SmartGUIText
     /// </summary>
     private static void AssertEnoughCache(int n)
     {
+        if (GetDigitAmount(n) > m_cacheMaxDigitSize)
+        {
+            EnlargeCache(n);
+        }
     }
 
     /// <summary>
@@ -53,17 +65,37 @@ public class SmartGUIText
     /// </summary>
     private static void EnlargeCache(int n)
     {
+        // Adds every number, and its negative, with more digits than the cache held, up to n's.
+        int digits = GetDigitAmount(n);
+        int from = m_cacheMaxDigitSize == 0 ? 0 : (int)System.Math.Pow(10, m_cacheMaxDigitSize);
+        int to = (int)System.Math.Pow(10, digits);
+        for (int i = from; i < to; i++)
+        {
+            m_cache[i] = i.ToString();
+            m_cache[-i] = (-i).ToString();
+        }
+        m_cacheMaxDigitSize = digits;
     }
 
     private static int GetDigitAmount(int n)
     {
-        return 0;
+        int amount = 1;
+        while (n >= 10 || n <= -10)
+        {
+            n /= 10;
+            amount++;
+        }
+        return amount;
     }
     /// <summary>
     /// Renders an integer as GUI text object.
     /// </summary>
     public static void Label(Rect rect, int n)
     {
+        AssertInitialized();
+        AssertEnoughCache(n);
+        m_tempContent.text = m_cache[n];
+        GUI.Label(rect, m_tempContent, m_tempStyle);
     }
 
     /// <summary>
@@ -71,9 +103,13 @@ public class SmartGUIText
     /// </summary>
     public static void Label(Rect rect, float f, int digits = 2)
     {
+        AssertInitialized();
+        m_tempContent.text = f.ToString("F" + digits);
+        GUI.Label(rect, m_tempContent, m_tempStyle);
     }
 
     static SmartGUIText()
     {
+        m_initialized = false;
     }
 }
