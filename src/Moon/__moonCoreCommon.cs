@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Moon
 {
@@ -10,11 +11,11 @@ namespace Moon
 	public class UberTransformFollow : UnityEngine.MonoBehaviour, IRefreshCache
 	{
 		// Fields
-		public static List<UberTransformFollow> All;
+		public static List<UberTransformFollow> All = new List<UberTransformFollow>();
 		[TransformForBoneSelection(-18f)]
 		public UnityEngine.Transform LootAtTarget;
 		[UnityEngine.SerializeField]
-		public List<MoonReference<UnityEngine.Transform>> TargetsMoon;
+		public List<MoonReference<UnityEngine.Transform>> TargetsMoon = new List<MoonReference<UnityEngine.Transform>>();
 		public bool FollowX;
 		public bool FollowY;
 		public bool FollowZ;
@@ -52,87 +53,261 @@ namespace Moon
 		/// </summary>
 		private UnityEngine.Vector3 m_lockVectorScale;
 		private bool bs;
-		private List<UnityEngine.Transform> m_targets;
+		private List<UnityEngine.Transform> m_targets = new List<UnityEngine.Transform>();
 
 		// Properties
-		public bool IsPhysicsDriven { get { return false; } private set { } }
-		private int TargetCount { get { return 0; } }
-		private UnityEngine.Transform MyTransform { get { return null; } }
+		public bool IsPhysicsDriven { get; private set; }
+		private int TargetCount { get { return m_targets.Count; } }
+		private UnityEngine.Transform MyTransform { get { return m_transform; } }
 
 		// Methods
 
-		private UnityEngine.Transform GetTarget(int idx) { return null; }
+		private UnityEngine.Transform GetTarget(int idx) { return m_targets[idx]; }
 
-		private void ClearNullTargetsRuntime() { }
+		private void ClearNullTargetsRuntime() { m_targets.RemoveAll(target => target == null); }
 
-		protected void OnEnable() { }
+		protected void OnEnable()
+		{
+			All.Add(this);
+			RefreshCache();
+		}
 
-		protected void OnDisable() { }
+		protected void OnDisable() { All.Remove(this); }
 
-		public void RefreshCache() { }
+		public void RefreshCache()
+		{
+			m_targets.Clear();
+			foreach (MoonReference<UnityEngine.Transform> target in TargetsMoon)
+			{
+				if (target.IsSet())
+				{
+					m_targets.Add(target.transform);
+				}
+			}
+			m_lockVectorScale = new UnityEngine.Vector3(FollowX ? 1f : 0f, FollowY ? 1f : 0f, FollowZ ? 1f : 0f);
+		}
 
-		private void Awake() { }
+		private void Awake()
+		{
+			m_transform = transform;
+			IsPhysicsDriven = GetComponent<UnityEngine.Rigidbody>() != null;
+		}
 
-		public void AddTarget(UnityEngine.Transform target) { }
+		public void AddTarget(UnityEngine.Transform target)
+		{
+			TargetsMoon.Add(new MoonReference<UnityEngine.Transform>(target));
+			RefreshCache();
+		}
 
-		public void ClearTargets() { }
+		public void ClearTargets()
+		{
+			TargetsMoon.Clear();
+			RefreshCache();
+		}
 
-		public UnityEngine.Vector3 DoPosition(float deltaTime) { return default(UnityEngine.Vector3); }
+		public UnityEngine.Vector3 DoPosition(float deltaTime)
+		{
+			UnityEngine.Vector3 targetPosition = ProcessFollowModifierZ(ProcessFollowModifierY(ProcessFollowModifierX(MidPoint())));
+			targetPosition += OffsetSpace == OffsetSpace.Local ? MyTransform.rotation * PositionOffset : PositionOffset;
+			return ProcessPosition(deltaTime, targetPosition);
+		}
 
-		public UnityEngine.Vector3 DoRotation(float deltaTime) { return default(UnityEngine.Vector3); }
+		public UnityEngine.Vector3 DoRotation(float deltaTime)
+		{
+			UnityEngine.Vector3 targetRotation;
+			if (LootAtTarget != null)
+			{
+				targetRotation = RotationSpace == RotationSpace.Rotation2D
+					? new UnityEngine.Vector3(0f, 0f, ComputeLookRotation2D(MyTransform.position, LootAtTarget.position))
+					: ComputeLookRotation3D(MyTransform.position, LootAtTarget.position);
+			}
+			else if (FollowRotationModifier == FollowRotationModifier.LinearRegression)
+			{
+				targetRotation = new UnityEngine.Vector3(0f, 0f, LinearRegressionBasedRotation2D());
+			}
+			else
+			{
+				targetRotation = RotationSpace == RotationSpace.Rotation2D
+					? new UnityEngine.Vector3(0f, 0f, ComputeAvgRotation2D())
+					: ComputeAvgRotation3D();
+			}
+			return ProcessRotation(deltaTime, targetRotation + RotationOffset);
+		}
 
-		public void EditorUpdate(float deltaTime) { }
+		public void EditorUpdate(float deltaTime)
+		{
+			RefreshCache();
+			RuntimeUpdate(deltaTime);
+		}
 
-		public void RuntimeUpdate(float deltaTime) { }
+		public void RuntimeUpdate(float deltaTime)
+		{
+			ClearNullTargetsRuntime();
+			if (TargetCount == 0)
+			{
+				return;
+			}
+			MyTransform.position = DoPosition(deltaTime);
+			if (FollowRotation)
+			{
+				MyTransform.eulerAngles = DoRotation(deltaTime);
+			}
+		}
 
-		private UnityEngine.Vector3 ProcessPosition(float deltaTime, UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+		private void Update()
+		{
+			if (!UnityEngine.Application.isPlaying)
+			{
+				EditorUpdate(UnityEngine.Time.deltaTime);
+			}
+			else if (!IsPhysicsDriven)
+			{
+				RuntimeUpdate(UnityEngine.Time.deltaTime);
+			}
+		}
+
+		private void FixedUpdate()
+		{
+			if (IsPhysicsDriven)
+			{
+				RuntimeUpdate(UnityEngine.Time.fixedDeltaTime);
+			}
+		}
+
+		private UnityEngine.Vector3 ProcessPosition(float deltaTime, UnityEngine.Vector3 targetPosition)
+		{
+			UnityEngine.Vector3 currentPosition = MyTransform.position;
+			m_desiredPosition = ProcessLocks(targetPosition, currentPosition);
+			switch (PositionFollowMode)
+			{
+				case FollowMode.Exact: return m_desiredPosition;
+				case FollowMode.Interpolated: return UnityEngine.Vector3.MoveTowards(currentPosition, m_desiredPosition, PositionInterpolationSpeed * deltaTime);
+				default: return currentPosition;
+			}
+		}
 
 		/// <summary>
 		/// Combines target and current position so that unfollowed axes keep their current value.
 		/// </summary>
-		private UnityEngine.Vector3 ProcessLocks(UnityEngine.Vector3 targetPosition, UnityEngine.Vector3 currentPosition) { return default(UnityEngine.Vector3); }
+		private UnityEngine.Vector3 ProcessLocks(UnityEngine.Vector3 targetPosition, UnityEngine.Vector3 currentPosition)
+		{
+			return UnityEngine.Vector3.Scale(targetPosition, m_lockVectorScale) + UnityEngine.Vector3.Scale(currentPosition, UnityEngine.Vector3.one - m_lockVectorScale);
+		}
 
-		private UnityEngine.Vector3 ProcessFollowModifierX(UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+		private UnityEngine.Vector3 ProcessFollowModifierX(UnityEngine.Vector3 targetPosition)
+		{
+			if (FollowPositionModifierX != FollowPositionModifier.Center)
+			{
+				targetPosition.x = FollowPositionModifierX == FollowPositionModifier.Min ? LowestX() : HighestX();
+			}
+			return targetPosition;
+		}
 
-		private UnityEngine.Vector3 ProcessFollowModifierY(UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+		private UnityEngine.Vector3 ProcessFollowModifierY(UnityEngine.Vector3 targetPosition)
+		{
+			if (FollowPositionModifierY != FollowPositionModifier.Center)
+			{
+				targetPosition.y = FollowPositionModifierY == FollowPositionModifier.Min ? LowestY() : HighestY();
+			}
+			return targetPosition;
+		}
 
-		private UnityEngine.Vector3 ProcessFollowModifierZ(UnityEngine.Vector3 targetPosition) { return default(UnityEngine.Vector3); }
+		private UnityEngine.Vector3 ProcessFollowModifierZ(UnityEngine.Vector3 targetPosition)
+		{
+			if (FollowPositionModifierZ != FollowPositionModifier.Center)
+			{
+				targetPosition.z = FollowPositionModifierZ == FollowPositionModifier.Min ? LowestZ() : HighestZ();
+			}
+			return targetPosition;
+		}
 
-		private UnityEngine.Vector3 MidPoint() { return default(UnityEngine.Vector3); }
+		private UnityEngine.Vector3 MidPoint()
+		{
+			UnityEngine.Vector3 sum = UnityEngine.Vector3.zero;
+			foreach (UnityEngine.Transform target in m_targets)
+			{
+				sum += target.position;
+			}
+			return sum / TargetCount;
+		}
 
-		private float HighestX() { return 0f; }
+		private float HighestX() { return m_targets.Max(target => target.position.x); }
 
-		private float LowestX() { return 0f; }
+		private float LowestX() { return m_targets.Min(target => target.position.x); }
 
-		private float HighestY() { return 0f; }
+		private float HighestY() { return m_targets.Max(target => target.position.y); }
 
-		private float LowestY() { return 0f; }
+		private float LowestY() { return m_targets.Min(target => target.position.y); }
 
-		private float HighestZ() { return 0f; }
+		private float HighestZ() { return m_targets.Max(target => target.position.z); }
 
-		private float LowestZ() { return 0f; }
+		private float LowestZ() { return m_targets.Min(target => target.position.z); }
 
-		private UnityEngine.Vector3 ProcessRotation(float deltaTime, UnityEngine.Vector3 targetRotationEuler) { return default(UnityEngine.Vector3); }
+		private UnityEngine.Vector3 ProcessRotation(float deltaTime, UnityEngine.Vector3 targetRotationEuler)
+		{
+			UnityEngine.Vector3 currentRotation = MyTransform.eulerAngles;
+			m_desiredRotation = targetRotationEuler;
+			float step = RotationInterpolationSpeed * deltaTime;
+			switch (RotationFollowMode)
+			{
+				case FollowMode.Exact: return m_desiredRotation;
+				case FollowMode.Interpolated: return new UnityEngine.Vector3(
+					UnityEngine.Mathf.MoveTowardsAngle(currentRotation.x, m_desiredRotation.x, step),
+					UnityEngine.Mathf.MoveTowardsAngle(currentRotation.y, m_desiredRotation.y, step),
+					UnityEngine.Mathf.MoveTowardsAngle(currentRotation.z, m_desiredRotation.z, step));
+				default: return currentRotation;
+			}
+		}
 
-		private float ComputeAvgRotation2D() { return 0f; }
+		private float ComputeAvgRotation2D() { return m_targets.Average(target => target.eulerAngles.z); }
 
-		private UnityEngine.Vector3 ComputeAvgRotation3D() { return default(UnityEngine.Vector3); }
+		private UnityEngine.Vector3 ComputeAvgRotation3D()
+		{
+			UnityEngine.Vector3 sum = UnityEngine.Vector3.zero;
+			foreach (UnityEngine.Transform target in m_targets)
+			{
+				sum += target.eulerAngles;
+			}
+			return sum / TargetCount;
+		}
 
 		/// <summary>
 		/// Returns a single angle, suited to a 2D look rotation from one point toward another.
 		/// </summary>
-		public float ComputeLookRotation2D(UnityEngine.Vector3 from, UnityEngine.Vector3 to) { return 0f; }
+		public float ComputeLookRotation2D(UnityEngine.Vector3 from, UnityEngine.Vector3 to)
+		{
+			return UnityEngine.Mathf.Atan2(to.y - from.y, to.x - from.x) * UnityEngine.Mathf.Rad2Deg;
+		}
 
-		public UnityEngine.Vector3 ComputeLookRotation3D(UnityEngine.Vector3 from, UnityEngine.Vector3 to) { return default(UnityEngine.Vector3); }
+		public UnityEngine.Vector3 ComputeLookRotation3D(UnityEngine.Vector3 from, UnityEngine.Vector3 to)
+		{
+			return UnityEngine.Quaternion.LookRotation(to - from).eulerAngles;
+		}
 
-		public float LinearRegressionBasedRotation2D() { return 0f; }
+		/// <summary>
+		/// The angle of the least-squares line through the targets' x,y positions.
+		/// </summary>
+		public float LinearRegressionBasedRotation2D()
+		{
+			UnityEngine.Vector3 mean = MidPoint();
+			float sxx = 0f;
+			float sxy = 0f;
+			foreach (UnityEngine.Transform target in m_targets)
+			{
+				UnityEngine.Vector3 d = target.position - mean;
+				sxx += d.x * d.x;
+				sxy += d.x * d.y;
+			}
+			return UnityEngine.Mathf.Atan2(sxy, sxx) * UnityEngine.Mathf.Rad2Deg;
+		}
 	}
 
 	public static class MoonDebugUtils
 	{
 		// Methods
 
-		public static void LogException(string message, System.Exception ex, UnityEngine.Object context) {
+		public static void LogException(string message, System.Exception ex, UnityEngine.Object context)
+		{
 			UnityEngine.Debug.LogError(message, context);
 			UnityEngine.Debug.LogException(ex, context);
 		}
@@ -155,14 +330,17 @@ namespace Moon
 
 		// Methods
 
-		public static void SetWindTime(float time) {
+		public static void SetWindTime(float time)
+		{
 			UnityEngine.Shader.SetGlobalFloat(_LastWindTime, s_windTime);
 			s_windTime = time;
 			UnityEngine.Shader.SetGlobalFloat(_WindTime, time);
 		}
 
-		public static void AdvanceWind(float time) {
-			if (s_frameCnt == UnityEngine.Time.frameCount) {
+		public static void AdvanceWind(float time)
+		{
+			if (s_frameCnt == UnityEngine.Time.frameCount)
+			{
 				return;
 			}
 			s_frameCnt = UnityEngine.Time.frameCount;
