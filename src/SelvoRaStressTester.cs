@@ -34,6 +34,15 @@ public class SelvoRaStressTester : MonoBehaviour
     /// </summary>
     void Start()
     {
+        m_transform = transform;
+        for (int i = 0; i < AmountTarget; i++)
+        {
+            Instantiate(StressTestTrailPrefabTarget, m_transform);
+        }
+        for (int i = 0; i < AmountSpline; i++)
+        {
+            Instantiate(StressTestTrailPrefabSpline, m_transform);
+        }
     }
 
     /// <summary>
@@ -42,5 +51,23 @@ public class SelvoRaStressTester : MonoBehaviour
     /// </summary>
     void FixedUpdate()
     {
+        float time = Time.time;
+        for (int i = 0; i < m_transform.childCount; i++)
+        {
+            Transform child = m_transform.GetChild(i);
+            if (i < AmountTarget)
+            {
+                // Around a circle of Radius, spread evenly, at Speed along the circle.
+                float angle = Speed * time / Radius + i * 2f * Mathf.PI / AmountTarget;
+                child.localPosition = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f) * Radius;
+            }
+            else
+            {
+                // A unit direction that wanders, scaled by a distance that swings within Radius.
+                float t = time + i;
+                Vector3 direction = new Vector3(Mathf.Cos(t) * Mathf.Cos(2f * t), Mathf.Sin(t) * Mathf.Cos(2f * t), Mathf.Sin(2f * t));
+                child.localPosition = direction * (Radius * Mathf.Sin(3f * t));
+            }
+        }
     }
 }

@@ -164,13 +164,13 @@ namespace Moon
         private float m_splineBendSpeed;
         
         [SerializeField, HideInInspector]
-        private CatmullSpline m_spline;
+        private CatmullSpline m_spline = new CatmullSpline();
         
         [SerializeField, HideInInspector]
         private float m_minDistanceSqr = 0f;
         
         private float m_minDistance = 0f;
-        private readonly Vector3[] m_controlPoints;
+        private readonly Vector3[] m_controlPoints = new Vector3[4];
         private bool m_hasControlPoints;
         private Vector3 m_previusTargetPosition;
         private Vector3 m_targetDelta;

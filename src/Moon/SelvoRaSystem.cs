@@ -10,6 +10,8 @@ namespace Moon;
 public class SelvoRaSystem : MonoBehaviour
 {
     private SelvoRaUpdateContext[] m_updateContexts = null!;
+    // The trails of m_updateContexts, at the same indices.
+    private readonly List<SelvoRa> m_updatedTrails = new();
 
     private struct SimulateJob : IJobParallelFor
     {
@@ -204,6 +206,32 @@ public class SelvoRaSystem : MonoBehaviour
         // Completed immediately, so the contexts are final before LateUpdate returns. The static
         // field is how the job reaches the managed array.
         new SimulateJob().Schedule(arrayCopy.Length, 1).Complete();
+
+        for (var i = 0; i < arrayCopy.Length; ++i)
+        {
+            m_updatedTrails[i].ApplyUpdateContext(ref arrayCopy[i]);
+        }
+    }
+
+    /// <summary>
+    /// Each enabled trail that is not suspended fills its context for this frame.
+    /// </summary>
+    protected void Update()
+    {
+        m_updatedTrails.Clear();
+        foreach (var trail in SelvoRa.All)
+        {
+            if (trail.enabled && !trail.IsSuspended) m_updatedTrails.Add(trail);
+        }
+
+        if (m_updateContexts == null || m_updateContexts.Length != m_updatedTrails.Count)
+        {
+            m_updateContexts = new SelvoRaUpdateContext[m_updatedTrails.Count];
+        }
+        for (var i = 0; i < m_updateContexts.Length; ++i)
+        {
+            m_updatedTrails[i].FillUpdateContext(ref m_updateContexts[i]);
+        }
     }
 
     internal static int br(int n)
