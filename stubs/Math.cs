@@ -9,7 +9,6 @@ namespace UnityEngine
         public const float PI = MathF.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public static readonly float Epsilon = float.Epsilon;
 
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
@@ -34,7 +33,6 @@ namespace UnityEngine
             Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
         public static float MoveTowardsAngle(float current, float target, float maxDelta) =>
             MoveTowards(current, current + DeltaAngle(current, target), maxDelta);
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), 1e-5f);
     }
 
     [Serializable]
@@ -48,10 +46,7 @@ namespace UnityEngine
         public static Vector2 one => new(1f, 1f);
 
         public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-        public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0f);
-        public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
+
     }
 
     [Serializable]
@@ -143,7 +138,6 @@ namespace UnityEngine
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static implicit operator Vector4(Vector3 v) => new(v.x, v.y, v.z, 0f);
-        public static implicit operator Vector3(Vector4 v) => new(v.x, v.y, v.z);
     }
 
     [Serializable]
@@ -310,16 +304,12 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color white => new(1f, 1f, 1f);
-        public static Color black => new(0f, 0f, 0f);
         public static Color red => new(1f, 0f, 0f);
-        public static Color clear => new(0f, 0f, 0f, 0f);
 
         public static Color operator +(Color x, Color y) => new(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
         public static Color operator -(Color x, Color y) => new(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
         public static Color operator *(Color x, float d) => new(x.r * d, x.g * d, x.b * d, x.a * d);
         public static Color Lerp(Color x, Color y, float t) => x + (y - x) * Mathf.Clamp01(t);
-
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
 
         public static void RGBToHSV(Color rgb, out float H, out float S, out float V)
         {
@@ -362,8 +352,6 @@ namespace UnityEngine
         public byte r, g, b, a;
 
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-        public static implicit operator Color(Color32 c) => new(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     }
 
     public struct Rect
@@ -391,8 +379,6 @@ namespace UnityEngine
 
         public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
 
-        public bool Contains(Vector3 point) => Vector3.Min(min, point) == min && Vector3.Max(max, point) == max;
-
         public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 
@@ -415,8 +401,6 @@ namespace UnityEngine
         public static void InitState(int seed) => s_random = new System.Random(seed);
 
         public static float value => (float)s_random.NextDouble();
-
-        public static float Range(float min, float max) => min + (max - min) * value;
     }
 
     [Serializable]
