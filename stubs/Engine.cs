@@ -101,11 +101,8 @@ namespace UnityEngine
 
         public static int PropertyToID(string name)
         {
-            lock (s_ids)
-            {
-                if (!s_ids.TryGetValue(name, out var id)) s_ids[name] = id = s_ids.Count + 1;
-                return id;
-            }
+            if (!s_ids.TryGetValue(name, out var id)) s_ids[name] = id = s_ids.Count + 1;
+            return id;
         }
 
         public static void SetGlobalFloat(int nameID, float value) => s_globalFloats[nameID] = value;

@@ -70,6 +70,7 @@ namespace Moon
             m_meshFilter = GetComponent<MeshFilter>();
             m_renderer = GetComponent<Renderer>();
             m_materialPropertyBlock = new MaterialPropertyBlock();
+            m_minDistance = Mathf.Sqrt(m_minDistanceSqr);
             m_firstTargetPathProvider = BakedPathProviderSourceFirstTarget as TrailPathProvider;
             m_secondTargetPathProvider = BakedPathProviderSourceSecondTarget as TrailPathProvider;
 
@@ -218,7 +219,6 @@ namespace Moon
             AgeParticles(ctx.DeltaTime);
 
             var emitting = Emit || TimelineEditorEmit || EmitAtStart && !m_hasControlPoints;
-            m_minDistance = Mathf.Sqrt(m_minDistanceSqr);
             if (emitting && (!m_hasControlPoints || Vector3.Distance(TargetPosition, m_lastEmissionTargetPosition) > m_minDistance))
             {
                 EmitParticles(ref ctx);
