@@ -18,7 +18,7 @@ public static class OperationUtils
             case OperationMethod.Divide: result = a / b; break;
             default: throw new ArgumentOutOfRangeException(nameof(om));
         }
-        return Mathf.Lerp(a, result, delta);
+        return delta >= 1 ? result : Mathf.Lerp(a, result, delta);
     }
 
     public static int Operate(int a, int b, OperationMethod om)

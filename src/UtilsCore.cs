@@ -82,11 +82,8 @@ public static class UtilsCore
         // Depth first: a child's own descendants are searched before its next sibling.
         foreach (Transform child in root)
         {
-            if (child.name == searchedObjectName)
-            {
-                return child.GetComponent<T>();
-            }
-            T found = FindFirstChildOfNameRecursively<T>(child, searchedObjectName);
+            T found = child.name == searchedObjectName ? child.GetComponent<T>() : null;
+            found = found != null ? found : FindFirstChildOfNameRecursively<T>(child, searchedObjectName);
             if (found != null)
             {
                 return found;
@@ -104,7 +101,7 @@ public static class UtilsCore
     {
         for (Transform current = includeSelf ? @this : @this.parent; current != null; current = current.parent)
         {
-            if (!includeInactive && !current.gameObject.activeSelf)
+            if (!includeInactive && !current.gameObject.activeInHierarchy)
             {
                 continue;
             }

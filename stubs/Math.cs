@@ -170,6 +170,7 @@ namespace UnityEngine
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
+            if (axis == Vector3.zero) return identity;
             var half = angle * Mathf.Deg2Rad * 0.5f;
             var v = axis.normalized * MathF.Sin(half);
             return new(v.x, v.y, v.z, MathF.Cos(half));

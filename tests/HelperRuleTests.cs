@@ -49,6 +49,8 @@ public class HelperRuleTests : SceneTest
         Assert.Equal(6f, OperationUtils.Operate(2f, 4f, OperationMethod.Add));
         Assert.Equal(4f, OperationUtils.Operate(2f, 4f, OperationMethod.Add, 0.5f));
         Assert.Equal(0.5f, OperationUtils.Operate(2f, 4f, OperationMethod.Divide));
+        Assert.Equal(3f, OperationUtils.Operate(1e9f, 3f, OperationMethod.Set));
+        Assert.Equal(0.001f, OperationUtils.Operate(1000f, 0.001f, OperationMethod.Set));
         Assert.Equal(-2, OperationUtils.Operate(2, 4, OperationMethod.Subtract));
         Assert.Equal(8, OperationUtils.Operate(2, 4, OperationMethod.Multiply));
         Assert.True(new Vector3(2f, 6f, -3f) == OperationUtils.Operate(new Vector3(1f, 2f, 3f), new Vector3(2f, 3f, -1f), OperationMethod.Multiply));
@@ -162,6 +164,10 @@ public class HelperRuleTests : SceneTest
         target.transform.SetParent(branch.transform);
         new GameObject("target").transform.SetParent(root.transform);
         Assert.Same(target, UtilsCore.FindFirstChildOfNameRecursively<Rigidbody>(root, "target"));
+        new GameObject("knob").transform.SetParent(root.transform);
+        var knob = new GameObject("knob").AddComponent<Rigidbody>();
+        knob.transform.SetParent(root.transform);
+        Assert.Same(knob, UtilsCore.FindFirstChildOfNameRecursively<Rigidbody>(root, "knob"));
 
         var rootBody = root.AddComponent<Rigidbody>();
         var branchBody = branch.AddComponent<Rigidbody>();
@@ -170,6 +176,9 @@ public class HelperRuleTests : SceneTest
         branch.SetActive(false);
         Assert.Same(rootBody, target.transform.GetComponentInParent<Rigidbody>(includeSelf: false));
         Assert.Same(branchBody, target.transform.GetComponentInParent<Rigidbody>(includeSelf: false, includeInactive: true));
+        branch.SetActive(true);
+        root.SetActive(false);
+        Assert.Null(target.transform.GetComponentInParent<Rigidbody>(includeSelf: false));
     }
 
     [Fact]

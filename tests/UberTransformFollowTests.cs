@@ -55,4 +55,25 @@ public class UberTransformFollowTests : SceneTest
         PlayerLoop.Frame(0.1f);
         Assert.Equal(90f, follow.transform.eulerAngles.z, 3);
     }
+
+    [Fact]
+    public void AveragesTargetRotationsAcrossZero()
+    {
+        var follow = Follower();
+        var left = new GameObject("left").transform;
+        var right = new GameObject("right").transform;
+        follow.AddTarget(left);
+        follow.AddTarget(right);
+        follow.FollowRotation = true;
+        left.eulerAngles = new Vector3(0f, 0f, -30f);
+        right.eulerAngles = new Vector3(0f, 0f, 50f);
+        PlayerLoop.Frame(0.1f);
+        Assert.Equal(10f, follow.transform.eulerAngles.z, 3);
+
+        follow.RotationSpace = RotationSpace.Rotation3D;
+        left.eulerAngles = new Vector3(0f, -40f, 0f);
+        right.eulerAngles = new Vector3(0f, 60f, 0f);
+        PlayerLoop.Frame(0.1f);
+        Assert.Equal(10f, follow.transform.eulerAngles.y, 3);
+    }
 }

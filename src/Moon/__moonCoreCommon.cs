@@ -259,16 +259,23 @@ namespace Moon
 			}
 		}
 
-		private float ComputeAvgRotation2D() { return m_targets.Average(target => target.eulerAngles.z); }
+		private float ComputeAvgRotation2D()
+		{
+			float first = m_targets[0].eulerAngles.z;
+			return first + m_targets.Average(target => UnityEngine.Mathf.DeltaAngle(first, target.eulerAngles.z));
+		}
 
 		private UnityEngine.Vector3 ComputeAvgRotation3D()
 		{
+			UnityEngine.Vector3 first = m_targets[0].eulerAngles;
 			UnityEngine.Vector3 sum = UnityEngine.Vector3.zero;
 			foreach (UnityEngine.Transform target in m_targets)
 			{
-				sum += target.eulerAngles;
+				UnityEngine.Vector3 angles = target.eulerAngles;
+				sum += new UnityEngine.Vector3(UnityEngine.Mathf.DeltaAngle(first.x, angles.x),
+					UnityEngine.Mathf.DeltaAngle(first.y, angles.y), UnityEngine.Mathf.DeltaAngle(first.z, angles.z));
 			}
-			return sum / TargetCount;
+			return first + sum / TargetCount;
 		}
 
 		/// <summary>
