@@ -259,11 +259,7 @@ namespace Moon
 			}
 		}
 
-		private float ComputeAvgRotation2D()
-		{
-			float first = m_targets[0].eulerAngles.z;
-			return first + m_targets.Average(target => UnityEngine.Mathf.DeltaAngle(first, target.eulerAngles.z));
-		}
+		private float ComputeAvgRotation2D() { return ComputeAvgRotation3D().z; }
 
 		private UnityEngine.Vector3 ComputeAvgRotation3D()
 		{
