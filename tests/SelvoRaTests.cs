@@ -76,6 +76,12 @@ public class SelvoRaTests : SceneTest
         Play(5);
         trail.ClearTrailData();
         Assert.Equal(0, trail.TrailParticleCount);
+
+        // A turned target away from the trail emits at the target itself.
+        m_target.rotation = Quaternion.Euler(0f, 90f, 0f);
+        trail.transform.position = Vector3.forward;
+        Play(1);
+        Assert.True(Vector3.Distance(m_target.position - Vector3.forward, trail.TargetPosition) < 1e-4f);
     }
 
     [Fact]
@@ -106,8 +112,9 @@ public class SelvoRaTests : SceneTest
 
     private class Path : MonoBehaviour, TrailPathProvider
     {
+        public Vector3 Direction = Vector3.right;
         public float Duration => 1f;
-        public Vector3 GetPoint(ref Matrix4x4 worldToLocal, float time) => worldToLocal.MultiplyPoint3x4(new Vector3(4f * time, 0f, 0f));
+        public Vector3 GetPoint(ref Matrix4x4 worldToLocal, float time) => worldToLocal.MultiplyPoint3x4(4f * time * Direction);
         public Matrix4x4 GetWorldToLocal() => transform.worldToLocalMatrix;
     }
 
@@ -122,6 +129,16 @@ public class SelvoRaTests : SceneTest
 
         Assert.Equal(1f, trail.TargetPosition.x, 1);
         Assert.True(trail.Bounds.max.x - trail.Bounds.min.x > 0.9f);
+
+        // Two baked targets emit at the midpoint of their recorded points.
+        trail.SecondaryTarget = new MoonReference<Transform>(new GameObject("second").transform);
+        var second = new GameObject("path2").AddComponent<Path>();
+        second.Direction = Vector3.up;
+        trail.BakedPathProviderSourceSecondTarget = second;
+        trail.ReInit();
+        PlayerLoop.Play(31, 1f / 60f);
+        Assert.Equal(trail.TargetPosition.x, trail.TargetPosition.y, 4);
+        Assert.Equal(1f, trail.TargetPosition.x, 1);
     }
 
     private static GameObject Prefab()

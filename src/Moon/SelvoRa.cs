@@ -294,10 +294,8 @@ namespace Moon
                 // using target rotation 
                 var targetRotation = Target.transform.rotation;
                 var localRotatedPosition = targetRotation * localPosition;
-                // The target's offset from this object is taken into this object's rotation space
-                // and then turned by the target's rotation, so the trail position follows the
-                // target's orientation as well as its position.
-                var targetOffset = targetRotation * Quaternion.Inverse(transform.rotation) * (Target.transform.position - transform.position);
+                // The target's offset from this object, taken into this object's rotation space.
+                var targetOffset = Quaternion.Inverse(transform.rotation) * (Target.transform.position - transform.position);
 
                return localRotatedPosition + targetOffset;
             }
@@ -308,7 +306,7 @@ namespace Moon
             {
                 // The midpoint of the two recorded target positions becomes the trail's emission
                 // point when both targets are driven by baked paths.
-                return Vector3.Slerp(frameData.TargetALocalPosition, frameData.TargetBLocalPosition, 0.5f);
+                return Vector3.Lerp(frameData.TargetALocalPosition, frameData.TargetBLocalPosition, 0.5f);
             }
             
              // With no second target the result is the point halfway between target A and the

@@ -60,9 +60,8 @@ public class SelvoRaSystem : MonoBehaviour
             }
 
             // Runs after the secondary-target step, so the previous context gets this context's
-            // position as adjusted by earlier work. Index 0 has no previous context. With a
-            // parallel schedule, Execute(index - 1) may run on another thread before or after this
-            // write.
+            // position as adjusted by earlier work. Index 0 has no previous context. The job runs
+            // as one batch, so Execute(index - 1) has finished before this write.
             if (index != 0) UpdateContexts[index - 1].Position = c.Position;
         }
     }
@@ -110,11 +109,13 @@ public class SelvoRaSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the static state so that InitInstance builds everything again. Buffers and meshes are
-    /// not released here.
+    /// Releases the buffers and meshes and clears the static state, so that InitInstance builds
+    /// everything again.
     /// </summary>
     public static void ResetStatics()
     {
+        if (m_computeBuffers != null) FreeComputeBuffers();
+        foreach (var mesh in m_universalRenderMeshes) if (mesh) DestroyImmediate(mesh);
         m_instance = null!;
         m_computeBuffers = null!;
         m_nextComputeBufferIndex = 0;
@@ -204,8 +205,9 @@ public class SelvoRaSystem : MonoBehaviour
         var arrayCopy = m_updateContexts;
         SimulateJob.UpdateContexts = arrayCopy;
         // Completed immediately, so the contexts are final before LateUpdate returns. The static
-        // field is how the job reaches the managed array.
-        new SimulateJob().Schedule(arrayCopy.Length, 1).Complete();
+        // field is how the job reaches the managed array. One batch runs the indices in order on
+        // one worker, since each index writes its neighbour's context.
+        new SimulateJob().Schedule(arrayCopy.Length, arrayCopy.Length).Complete();
 
         for (var i = 0; i < arrayCopy.Length; ++i)
         {
