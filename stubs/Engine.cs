@@ -181,6 +181,20 @@ namespace UnityEngine
             var last = heightmapResolution - 1;
             return m_heights[Mathf.Clamp(y, 0, last), Mathf.Clamp(x, 0, last)] * size.y;
         }
+
+        /// <summary>
+        /// The height at x and y, fractions from 0 to 1 of the heightmap, bilinear between the four
+        /// samples around them.
+        /// </summary>
+        public float GetInterpolatedHeight(float x, float y)
+        {
+            float fx = Mathf.Clamp01(x) * (heightmapResolution - 1), fy = Mathf.Clamp01(y) * (heightmapResolution - 1);
+            int x0 = (int)fx, y0 = (int)fy;
+            return Mathf.Lerp(
+                Mathf.Lerp(GetHeight(x0, y0), GetHeight(x0 + 1, y0), fx - x0),
+                Mathf.Lerp(GetHeight(x0, y0 + 1), GetHeight(x0 + 1, y0 + 1), fx - x0),
+                fy - y0);
+        }
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }

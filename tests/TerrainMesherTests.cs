@@ -58,5 +58,19 @@ public class TerrainMesherTests : SceneTest
 
         Assert.True(data.Vertices.Count > 6);
         Assert.All(data.Normals, n => Assert.Equal(1f, n.magnitude, 3));
+        // Vertices lie on the ramp, and its normals tilt away from it, short of the far edge.
+        for (var i = 0; i < data.Vertices.Count; ++i)
+        {
+            Assert.Equal(data.Vertices[i].x * 40f / 128f, data.Vertices[i].y, 3);
+            if (data.Vertices[i].x < 63f) Assert.True(Vector3.Angle(data.Normals[i], new Vector3(-0.3125f, 1f, 0f)) < 1f);
+        }
+
+        // Low ground in the middle, under high corners, is split as well, on the terrain.
+        for (var y = 0; y < 33; ++y)
+            for (var x = 0; x < 33; ++x)
+                heights[y, x] = x is > 8 and < 24 && y is > 8 and < 24 ? 0f : 0.5f + x / 640f;
+        data = Mesh(heights, new TerrainMesherSettings { MaxRotateAngle = 180f, MaxPerpendicularAngle = 90f });
+        Assert.True(data.Vertices.Count > 6);
+        Assert.All(data.Vertices, v => Assert.Equal(data.Terrain.terrainData.GetInterpolatedHeight(v.x / 64f, v.z / 64f), v.y, 3));
     }
 }

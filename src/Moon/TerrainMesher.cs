@@ -13,11 +13,11 @@ public static class TerrainMesher
         public Vector3 Bounds => m_bounds;
 
         /// <summary>
-        /// The parameters x and z are fractions from 0 to 1 of the terrain bounds. They are scaled
-        /// and truncated to ints before the lookup.
+        /// The parameters x and z are fractions from 0 to 1 of the terrain bounds. The height is
+        /// interpolated between the heightmap samples around them.
         /// </summary>
-        public float GetHeight(float x, float z) => m_terrainData.GetHeight((int)(m_bounds.x * x), (int)(m_bounds.z * z));
-        public Vector3 GetPointAt(float x, float z) => new(m_bounds.x * x, m_terrainData.GetHeight((int)(m_bounds.x * x), (int)(m_bounds.z * z)), m_bounds.z * z);
+        public float GetHeight(float x, float z) => m_terrainData.GetInterpolatedHeight(x, z);
+        public Vector3 GetPointAt(float x, float z) => new(m_bounds.x * x, m_terrainData.GetInterpolatedHeight(x, z), m_bounds.z * z);
         public Vector3 GetPointBetween(Vector3 p0, Vector3 p1)
         {
             // Works from the axis-aligned box spanned by the two points, not the segment itself,
@@ -28,7 +28,7 @@ public static class TerrainMesher
             var du = u.y - u.x;
             var dv = v.y - v.x;
 
-            // The result is given as fractions of the bounds.
+            // GetPointAt takes fractions of the bounds and gives a point on the terrain.
             return GetPointAt(u.x + du * Random.value, v.x + dv * Random.value);
         }
     }
@@ -37,7 +37,7 @@ public static class TerrainMesher
     {
         const float bias = 0.001f;
         // Only the corner samples at 0 and resolution - 1 use this value.
-        const int resolution = 32;
+        var resolution = data.Terrain.terrainData.heightmapResolution;
         const int subdivisionCount = 10;
 
         var terrainData = data.Terrain.terrainData;
@@ -62,8 +62,8 @@ public static class TerrainMesher
 
         do
         {
-            // Stops before the vertex count passes the 16-bit index range of 65535. SubDivide uses
-            // a lower cap of 65530 because one pass can add three vertices.
+            // Stops before the vertex count passes the 16-bit index range of 65535. SubDivide stops
+            // splitting once its stack holds 65530 vertices.
             if (vertices.Count >= 65533) break;
 
             var b = stack.Pop();
@@ -122,8 +122,8 @@ public static class TerrainMesher
     }
 
     /// <summary>
-    /// Each step pops one triangle. It pushes it back either split into two triangles that share a
-    /// new interior point, or unchanged. The count bounds the steps, not the depth.
+    /// Each step pops one triangle. It pushes it back either split into three triangles that share
+    /// a new interior point on the terrain, or unchanged. The count bounds the steps, not the depth.
     /// </summary>
     private static void SubDivide(Stack<Vector3> vertices, TerrainProxy terrain, TerrainMesherSettings settings, int subdivisionCount, IRng rng)
     {
@@ -138,6 +138,7 @@ public static class TerrainMesher
             if (ShouldSubdivide(a, b, c, terrain, settings, rng))
             {
                 var point = RandomPointInsideTriangle(a, b, c, rng);
+                point = terrain.GetPointAt(point.x / terrain.Bounds.x, point.z / terrain.Bounds.z);
 
                 vertices.Push(c);
                 vertices.Push(a);
@@ -145,6 +146,9 @@ public static class TerrainMesher
                 vertices.Push(point);
                 vertices.Push(b);
                 vertices.Push(c);
+                vertices.Push(point);
+                vertices.Push(a);
+                vertices.Push(b);
             }
             else
             {
@@ -169,11 +173,11 @@ public static class TerrainMesher
         var maxPerpendicularAngle = settings.MaxPerpendicularAngle;
 
         var pointUV = new Vector2(point.x / terrain.Bounds.x, point.z / terrain.Bounds.z);
-        var abUp = terrain.GetPointAt((point.x + a.x) / 2, (point.z + a.z) / 2);
+        var abUp = terrain.GetPointAt((point.x + a.x) / 2 / terrain.Bounds.x, (point.z + a.z) / 2 / terrain.Bounds.z);
         var abDown = terrain.GetPointBetween(a, b);
-        var bcUp = terrain.GetPointAt((point.x + b.x) / 2, (point.z + b.z) / 2);
+        var bcUp = terrain.GetPointAt((point.x + b.x) / 2 / terrain.Bounds.x, (point.z + b.z) / 2 / terrain.Bounds.z);
         var bcDown = terrain.GetPointBetween(b, c);
-        var caUp = terrain.GetPointAt((point.x + c.x) / 2, (point.z + c.z) / 2);
+        var caUp = terrain.GetPointAt((point.x + c.x) / 2 / terrain.Bounds.x, (point.z + c.z) / 2 / terrain.Bounds.z);
         var caDown = terrain.GetPointBetween(c, a);
 
         // Low ground under any edge midpoint always forces a split.
@@ -196,9 +200,9 @@ public static class TerrainMesher
 
         if (df0 > maxRotateAngle || df1 > maxRotateAngle || df2 > maxRotateAngle) return true;
 
-        var xy = new Plane((b - point).normalized, terrain.GetPointAt(pointUV.x, pointUV.y), point);
-        var yz = new Plane((c - point).normalized, terrain.GetPointAt(pointUV.x, pointUV.y), point);
-        var zx = new Plane((a - point).normalized, terrain.GetPointAt(pointUV.x, pointUV.y), point);
+        var xy = new Plane(point + (b - point).normalized, terrain.GetPointAt(pointUV.x, pointUV.y), point);
+        var yz = new Plane(point + (c - point).normalized, terrain.GetPointAt(pointUV.x, pointUV.y), point);
+        var zx = new Plane(point + (a - point).normalized, terrain.GetPointAt(pointUV.x, pointUV.y), point);
         // Measures how far each pair of plane normals is from perpendicular.
         var x = Mathf.Abs(90 - Vector3.Angle(yz.normal, zx.normal));
         var y = Mathf.Abs(90 - Vector3.Angle(zx.normal, xy.normal));
