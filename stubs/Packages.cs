@@ -36,11 +36,13 @@ namespace UnityEditor
     public static class PrefabUtility
     {
         /// <summary>
-        /// Turns the object into a prefab asset: outside the scene, neither played nor found.
+        /// Turns the object into a prefab asset: outside the scene, neither played nor found but by
+        /// Resources.FindObjectsOfTypeAll.
         /// </summary>
         public static GameObject SaveAsPrefabAsset(GameObject instanceRoot, string assetPath)
         {
             instanceRoot.LeaveScene();
+            PlayerLoop.Assets.Add(instanceRoot);
             return instanceRoot;
         }
     }

@@ -34,6 +34,13 @@ public class SceneTests : SceneTest
         Assert.Equal(2, FindObjectsWrapper.FindObjectsOfType<Rigidbody>().Length);
         Assert.Same(level, FindObjectsWrapper.Find("level"));
         Assert.Same(body, FindObjectsWrapper.FindSceneObjectOfTypeFast<Rigidbody>());
+
+        // All objects: inactive ones and prefab assets too.
+        new GameObject("inactive", typeof(Rigidbody)).SetActive(false);
+        UnityEditor.PrefabUtility.SaveAsPrefabAsset(new GameObject("prefab", typeof(Rigidbody)), "Assets/body.prefab");
+        Assert.Equal(4, FindObjectsWrapper.FindObjectsOfTypeAll<Rigidbody>().Length);
+        Assert.Equal(4, FindObjectsWrapper.FindObjectsOfTypeAll(typeof(Rigidbody)).Length);
+        Assert.Equal(2, FindObjectsWrapper.FindObjectsOfType<Rigidbody>().Length);
     }
 
     [Fact]

@@ -16,11 +16,11 @@ namespace Moon {
         }
 
         public static UnityEngine.Object[] FindObjectsOfTypeAll(Type t, bool runtimeOk = false) {
-            return UnityEngine.Object.FindObjectsOfType(t);
+            return Resources.FindObjectsOfTypeAll(t);
         }
 
         public static T[] FindObjectsOfTypeAll<T>(bool runtimeOk = false) where T : UnityEngine.Object {
-            return UnityEngine.Object.FindObjectsOfType<T>();
+            return Resources.FindObjectsOfTypeAll<T>();
         }
 
         public static T[] FindObjectsOfTypeAllFast<T>() where T : UnityEngine.Object {
