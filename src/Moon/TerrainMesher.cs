@@ -36,11 +36,11 @@ public static class TerrainMesher
     public static void ProcessTerrain(ref TerrainMesherData data)
     {
         const float bias = 0.001f;
-        // Only the corner samples at 0 and resolution - 1 use this value.
-        var resolution = data.Terrain.terrainData.heightmapResolution;
         const int subdivisionCount = 10;
 
         var terrainData = data.Terrain.terrainData;
+        // Only the corner samples at 0 and resolution - 1 use this value.
+        var resolution = terrainData.heightmapResolution;
         var settings = data.Settings;
         var random = data.Rng;
         var vertices = data.Vertices;
