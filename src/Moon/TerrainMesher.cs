@@ -17,7 +17,7 @@ public static class TerrainMesher
         /// interpolated between the heightmap samples around them.
         /// </summary>
         public float GetHeight(float x, float z) => m_terrainData.GetInterpolatedHeight(x, z);
-        public Vector3 GetPointAt(float x, float z) => new(m_bounds.x * x, m_terrainData.GetInterpolatedHeight(x, z), m_bounds.z * z);
+        public Vector3 GetPointAt(float x, float z) => new(m_bounds.x * x, GetHeight(x, z), m_bounds.z * z);
         public Vector3 GetPointBetween(Vector3 p0, Vector3 p1)
         {
             // Works from the axis-aligned box spanned by the two points, not the segment itself,
