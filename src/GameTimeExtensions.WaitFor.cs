@@ -9,11 +9,10 @@ public static partial class GameTimeExtensions
     /// </summary>
     public static IEnumerator WaitFor(this int counter)
     {
-        int _counter = counter;
-        while (_counter > 0)
+        while (counter > 0)
         {
             yield return null;
-            _counter--;
+            counter--;
         }
     }
 }
