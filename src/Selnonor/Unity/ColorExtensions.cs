@@ -12,13 +12,10 @@ namespace Selnonor.Unity
 
 		public static Color Darkest(this Color color)
 		{
-			float num;
-			float num2;
-			float num3;
-			Color.RGBToHSV(color, out num, out num2, out num3);
+			Color.RGBToHSV(color, out float hue, out float saturation, out float value);
 			// Saturation is doubled but at most 0.5 and value is halved but at most 0.1, so even
 			// white gives value 0.1.
-			return Color.HSVToRGB(num, Mathf.Min(num2 * 2f, 0.5f), Mathf.Min(num3 * 0.5f, 0.1f));
+			return Color.HSVToRGB(hue, Mathf.Min(saturation * 2f, 0.5f), Mathf.Min(value * 0.5f, 0.1f));
 		}
 
 		public static Color EvenDarker(this Color color)
@@ -36,11 +33,8 @@ namespace Selnonor.Unity
 		/// </summary>
 		public static Color Darker(this Color color, float factor)
 		{
-			float num;
-			float num2;
-			float num3;
-			Color.RGBToHSV(color, out num, out num2, out num3);
-			return Color.HSVToRGB(num, num2, num3 * factor);
+			Color.RGBToHSV(color, out float hue, out float saturation, out float value);
+			return Color.HSVToRGB(hue, saturation, value * factor);
 		}
 
 		public static Color Brighter(this Color color)
@@ -50,31 +44,22 @@ namespace Selnonor.Unity
 
 		public static Color Brighter(this Color color, float factor)
 		{
-			float num;
-			float num2;
-			float num3;
-			Color.RGBToHSV(color, out num, out num2, out num3);
-			return Color.HSVToRGB(num, num2, num3 * factor);
+			Color.RGBToHSV(color, out float hue, out float saturation, out float value);
+			return Color.HSVToRGB(hue, saturation, value * factor);
 		}
 
 		public static Color Brightest(this Color color)
 		{
-			float num;
-			float num2;
-			float num3;
-			Color.RGBToHSV(color, out num, out num2, out num3);
+			Color.RGBToHSV(color, out float hue, out float saturation, out float value);
 			// Value becomes at least 0.9, e.g. 0.3 becomes 0.9 and 0.6 becomes 1.2; saturation is
 			// capped at 0.1.
-			return Color.HSVToRGB(num, Mathf.Min(num2 * 0.5f, 0.1f), Mathf.Max(num3 * 2f, 0.9f));
+			return Color.HSVToRGB(hue, Mathf.Min(saturation * 0.5f, 0.1f), Mathf.Max(value * 2f, 0.9f));
 		}
 
 		public static Color Desaturate(this Color color, float desaturationAmount = 0.5f, float darkeningAmount = 0.5f)
 		{
-			float num2;
-			float num3;
-			float num4;
-			Color.RGBToHSV(color, out num2, out num3, out num4);
-			return Color.HSVToRGB(num2, num3 * desaturationAmount, num4 * darkeningAmount);
+			Color.RGBToHSV(color, out float hue, out float saturation, out float value);
+			return Color.HSVToRGB(hue, saturation * desaturationAmount, value * darkeningAmount);
 		}
 	}
 }
