@@ -11,17 +11,17 @@ namespace Selnonor.Unity
 		/// </summary>
 		public static Color FromRGB(string color)
 		{
-			byte b = byte.Parse(color[1..3], NumberStyles.HexNumber);
-			byte b2 = byte.Parse(color[3..5], NumberStyles.HexNumber);
-			byte b3 = byte.Parse(color[5..7], NumberStyles.HexNumber);
-			byte b4 = (byte)(color.Length > 7 ? int.Parse(color[7..9], NumberStyles.HexNumber) : 255);
-			return new Color((float)b / 255f, (float)b2 / 255f, (float)b3 / 255f, (float)b4 / 255f);
+			byte red = byte.Parse(color[1..3], NumberStyles.HexNumber);
+			byte green = byte.Parse(color[3..5], NumberStyles.HexNumber);
+			byte blue = byte.Parse(color[5..7], NumberStyles.HexNumber);
+			byte alpha = color.Length > 7 ? byte.Parse(color[7..9], NumberStyles.HexNumber) : byte.MaxValue;
+			return new Color(red / 255f, green / 255f, blue / 255f, alpha / 255f);
 		}
 
-		public static uint ColorToInt(Color32 white)
+		public static uint ColorToInt(Color32 color)
 		{
 			// Packs as RGBA, with red in the top byte: (255,0,0,255) gives 0xFF0000FF.
-			return (uint)(((int)white.r << 24) | ((int)white.g << 16) | ((int)white.b << 8) | (int)white.a);
+			return (uint)((color.r << 24) | (color.g << 16) | (color.b << 8) | color.a);
 		}
 	}
 }
