@@ -15,8 +15,7 @@ namespace Selnonor.Unity
 		/// </summary>
 		public static IDisposable Push()
 		{
-			GUIContext guicontext = new GUIContext();
-			return guicontext;
+			return new GUIContext();
 		}
 
 		public void Dispose()

@@ -28,8 +28,7 @@ namespace Selnonor.Unity
 		/// </summary>
 		public static GUIContextNonAlloc Push()
 		{
-			GUIContextNonAlloc guicontextNonAlloc = new GUIContextNonAlloc(true);
-			return guicontextNonAlloc;
+			return new GUIContextNonAlloc(true);
 		}
 
 		/// <summary>

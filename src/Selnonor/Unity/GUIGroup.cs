@@ -8,7 +8,7 @@ namespace Selnonor.Unity
 		public GUIGroup(Rect rect)
 		{
 			GUILayout.BeginArea(rect);
-			GUILayout.BeginVertical(Array.Empty<GUILayoutOption>());
+			GUILayout.BeginVertical();
 		}
 
 		public static GUIGroup Push(Rect rect)

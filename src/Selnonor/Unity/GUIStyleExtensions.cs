@@ -10,9 +10,7 @@ namespace Selnonor.Unity
 		/// </summary>
 		public static GUIStyle SetAlignment(this GUIStyle style, TextAnchor alignment)
 		{
-			GUIStyle guistyle = new GUIStyle(style);
-			guistyle.alignment = alignment;
-			return guistyle;
+			return new GUIStyle(style) { alignment = alignment };
 		}
 	}
 }
