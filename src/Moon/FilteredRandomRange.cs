@@ -8,13 +8,13 @@ namespace Moon {
         public uint GetNext() {
             // The & applies after the +, so the 31-bit mask covers the wrapped sum; from 0 the
             // next value is 12345.
-            m_x = 1103515245U * m_x + 12345U & 2147483647U;
+            m_x = 1103515245U * m_x + 12345U & int.MaxValue;
             return m_x;
         }
 
         public float GetNextFloat() {
             // The result lies in [0, 1]; float rounding of values near 2^31 can give exactly 1.
-            return (float)GetNext() / 2.14748365E+09f;
+            return (float)GetNext() / int.MaxValue;
         }
 
         public uint GetInRange(uint min, uint max) {
@@ -57,22 +57,22 @@ namespace Moon {
             if (shiftHistory) {
                 ShiftHistory();
             }
-            uint num = m_rng.GetInRange(m_min, m_max);
-            bool flag = true;
+            uint next = m_rng.GetInRange(m_min, m_max);
+            bool repeated = true;
             // Loops forever if every value in range sits in history slots 1 to
             // m_repeatingRunLength.
-            while (flag) {
-                flag = false;
+            while (repeated) {
+                repeated = false;
                 for (int i = 0; i < m_repeatingRunLength; i++) {
-                    if (GetHistory(i) == num) {
-                        num = m_rng.GetInRange(m_min, m_max);
-                        flag = true;
+                    if (GetHistory(i) == next) {
+                        next = m_rng.GetInRange(m_min, m_max);
+                        repeated = true;
                         break;
                     }
                 }
             }
-            m_history[0] = num;
-            return num;
+            m_history[0] = next;
+            return next;
         }
 
         private void ShiftHistory() {
