@@ -202,16 +202,15 @@ public class SelvoRaSystem : MonoBehaviour
     {
         if (m_updateContexts == null || m_updateContexts.Length == 0) return;
 
-        var arrayCopy = m_updateContexts;
-        SimulateJob.UpdateContexts = arrayCopy;
+        SimulateJob.UpdateContexts = m_updateContexts;
         // Completed immediately, so the contexts are final before LateUpdate returns. The static
         // field is how the job reaches the managed array. One batch runs the indices in order on
         // one worker, since each index writes its neighbour's context.
-        new SimulateJob().Schedule(arrayCopy.Length, arrayCopy.Length).Complete();
+        new SimulateJob().Schedule(m_updateContexts.Length, m_updateContexts.Length).Complete();
 
-        for (var i = 0; i < arrayCopy.Length; ++i)
+        for (var i = 0; i < m_updateContexts.Length; ++i)
         {
-            m_updatedTrails[i].ApplyUpdateContext(ref arrayCopy[i]);
+            m_updatedTrails[i].ApplyUpdateContext(ref m_updateContexts[i]);
         }
     }
 
