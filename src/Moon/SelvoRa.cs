@@ -457,7 +457,6 @@ namespace Moon
             }
 
             var localToWorldMatrix = transform.localToWorldMatrix;
-            var worldToLocalMatrix = transform.worldToLocalMatrix;
 
             int count = TrailParticleCount;
             // Fewer than two particles cannot form a segment, and a returned buffer is null, so
