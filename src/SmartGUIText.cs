@@ -110,6 +110,5 @@ public class SmartGUIText
 
     static SmartGUIText()
     {
-        m_initialized = false;
     }
 }
